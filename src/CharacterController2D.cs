@@ -151,7 +151,7 @@ public class CharacterController2D : MonoBehaviour
         }
     }
 
-    public void Move(float moveX, float moveY, float jumpForce)
+    public void Move(float moveX, float moveY, float jumpForce = 0f)
     {
         // moveX 1 gives a target x velocity of 20.
         float speedMult = 20;
