@@ -26,7 +26,6 @@ public class GameCamera : MonoBehaviour
 
     Vector3 GetTargetPosition()
     {
-        currentTargetOffset = cameraShopOffset;
         Vector3 targetPos = targetTransform.position + currentTargetOffset;
         if (xLockedToZero) { targetPos.x = 0f; }
         return targetPos;
