@@ -64,6 +64,8 @@ public class RuleTests
         Assert.Equal("LeftGround", Attack("j", false));
         Assert.Equal("DownGround", Attack("s+j", false));
         Assert.Equal("Up", Attack("w+j", false));
+        Keys("d", 2);
+        Assert.Equal("RightGround", Attack("d+j", false));
         Assert.Equal("RightAir", Attack("d+j", true));
         Assert.Equal("DownAir", Attack("s+j", true));
         Assert.Equal("none", Attack("j", true));
