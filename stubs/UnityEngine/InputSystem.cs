@@ -49,7 +49,7 @@ namespace UnityEngine.InputSystem
 
         internal static string Key(string path) { return path.Substring(path.LastIndexOf('/') + 1); }
 
-        public void AddBinding(string path) { keys.Add(Key(path)); }
+        internal void AddBinding(string path) { keys.Add(Key(path)); }
 
         // A 2D vector from the parts Up, Down, Left and Right.
         public CompositeSyntax AddCompositeBinding(string composite)
