@@ -214,10 +214,7 @@ namespace UnityEngine
             if (worldPosition) clone.transform.position = position;
             foreach (KeyValuePair<Object, Object> pair in map)
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, pair.Value, from.GetType(), map);
-            if (original.activeSelf)
-            {
-                clone.SetActive(true);
-            }
+            if (original.activeSelf) clone.SetActive(true);
             return clone;
         }
 

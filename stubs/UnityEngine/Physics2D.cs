@@ -131,7 +131,7 @@ namespace UnityEngine
                 Move(body, own, world, true, body.velocity.x * dt);
                 Move(body, own, world, false, body.velocity.y * dt);
             }
-            Triggers();
+            Triggers(live, bodies);
         }
 
         // Moves along one axis in short steps, stopping at the first solid it runs into.
@@ -165,10 +165,8 @@ namespace UnityEngine
 
         // Sends OnTriggerEnter2D for each pair that overlaps now and did not before, where one is a trigger and
         // one has a body, to the collider's object and its body's object.
-        private static void Triggers()
+        private static void Triggers(Collider2D[] live, Rigidbody2D[] bodies)
         {
-            Collider2D[] live = Host.components.OfType<Collider2D>().Where(c => c.Live).ToArray();
-            Rigidbody2D[] bodies = live.Select(c => c.attachedRigidbody).ToArray();
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             List<(Collider2D, Collider2D)> entered = new List<(Collider2D, Collider2D)>();
             for (int i = 0; i < live.Length; i++)
