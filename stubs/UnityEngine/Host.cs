@@ -143,7 +143,7 @@ namespace UnityEngine
                 messages[(type, message)] = method;
             }
             if (method == null) return;
-            try { method.Invoke(b, method.GetParameters().Length == 0 ? null : new[] { argument }); }
+            try { method.Invoke(b, argument == null ? null : new[] { argument }); }
             catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
         }
 
