@@ -114,7 +114,7 @@ namespace UnityEngine
 
         internal static void Step(float dt)
         {
-            Collider2D[] live = Host.components.OfType<Collider2D>().Where(c => c.Live).ToArray();
+            Collider2D[] live = Colliders(~0).ToArray();
             Rigidbody2D[] bodies = live.Select(c => c.attachedRigidbody).ToArray();
             List<(Vector2, Vector2)> world = new List<(Vector2, Vector2)>();
             for (int i = 0; i < live.Length; i++)
