@@ -26,6 +26,7 @@ public class AudioManager : MonoBehaviour
         if (Instance != null)
         {
             Destroy(gameObject);
+            return;
         }
         Instance = this;
         audioSource = gameObject.AddComponent<AudioSource>();

@@ -15,6 +15,7 @@ public class GameCamera : MonoBehaviour
     {
         if (Instance != null) {
             Destroy(gameObject);
+            return;
         }
         Instance = this;
     }

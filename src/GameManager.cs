@@ -24,6 +24,7 @@ public class GameManager : MonoBehaviour
     {
         if (Instance != null) {
             Destroy(gameObject);
+            return;
         }
         Instance = this;
 

@@ -56,6 +56,7 @@ public class GameStatsManager : MonoBehaviour
     {
         if (Instance != null) {
             Destroy(gameObject);
+            return;
         }
         Instance = this;
     }

@@ -17,6 +17,7 @@ public class PrefabLibrary : MonoBehaviour
     {
         if (Instance != null) {
             Destroy(gameObject);
+            return;
         }
         Instance = this;
     }

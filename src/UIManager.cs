@@ -95,6 +95,7 @@ public class UIManager : MonoBehaviour
     {
         if (Instance != null) {
             Destroy (this.gameObject);
+            return;
         }
         Instance = this;
     }

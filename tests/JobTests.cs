@@ -22,6 +22,17 @@ public class JobTests
         Assert.Equal("0 / 3", Text("JumpHeight progress"));
         Assert.Equal(Vector3.zero, At(Player));
         Assert.NotNull(Object.FindObjectOfType<WorldChunk>());
+        // A second manager that awakes, as on a reload, leaves the first in place.
+        AudioManager audio = AudioManager.Instance;
+        UIManager ui = UIManager.Instance;
+        WorldGenerator world = WorldGenerator.Instance;
+        GameObject second = new GameObject("Second");
+        second.AddComponent<AudioManager>();
+        second.AddComponent<UIManager>();
+        second.AddComponent<WorldGenerator>();
+        Assert.Same(audio, AudioManager.Instance);
+        Assert.Same(ui, UIManager.Instance);
+        Assert.Same(world, WorldGenerator.Instance);
     }
 
     [Fact]
