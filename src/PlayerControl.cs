@@ -54,6 +54,11 @@ public class PlayerControl : BaseControl
         inputActions.Gameplay.Enable();
     }
 
+    void OnDisable()
+    {
+        inputActions.Gameplay.Disable();
+    }
+
     public override void Reset()
     {
         deathCoroutineStarted = false;

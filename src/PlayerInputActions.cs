@@ -31,5 +31,10 @@ public class PlayerInputActions
         {
             map.Enable();
         }
+
+        public void Disable()
+        {
+            map.Disable();
+        }
     }
 }

@@ -93,6 +93,16 @@ public class JobTests
         Keys("space", 1);
         Keys("-", 15);
         Assert.True(At(Player).y > ground + 2);
+        // A deactivated player takes no jump; active again, it does.
+        Keys("-", 60);
+        Player.gameObject.SetActive(false);
+        Keys("space", 1);
+        Player.gameObject.SetActive(true);
+        Keys("-", 15);
+        Assert.Equal(ground, At(Player).y, 2);
+        Keys("space", 1);
+        Keys("-", 15);
+        Assert.True(At(Player).y > ground + 2);
     }
 
     [Fact]

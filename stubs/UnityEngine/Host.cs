@@ -114,6 +114,15 @@ namespace UnityEngine
                 if (child.gameObject.activeSelf) Activate(child.gameObject);
         }
 
+        // Sends OnDisable to the behaviours that stop running when go is deactivated or destroyed.
+        internal static void Deactivate(GameObject go)
+        {
+            foreach (Component c in go.components.ToArray())
+                if (c is MonoBehaviour mb && mb.awoken && mb.enabled) Send(mb, "OnDisable");
+            foreach (Transform child in go.transform.children.ToArray())
+                if (child.gameObject.activeSelf) Deactivate(child.gameObject);
+        }
+
         private static MonoBehaviour[] Live()
         {
             return components.OfType<MonoBehaviour>().Where(b => b.started && Eligible(b)).ToArray();
@@ -188,7 +197,7 @@ namespace UnityEngine
             toDestroy.Clear();
             foreach (Object obj in dying)
             {
-                if (obj is GameObject go) Kill(go);
+                if (obj is GameObject go) { if (go.activeInHierarchy) Deactivate(go); Kill(go); }
                 else if (obj is Component c) { c.destroyed = true; c.gameObject.components.Remove(c); }
             }
             if (dying.Length == 0) return;

@@ -26,6 +26,11 @@ namespace UnityEngine.InputSystem
         {
             foreach (InputAction action in actions) action.Enable();
         }
+
+        public void Disable()
+        {
+            foreach (InputAction action in actions) action.Disable();
+        }
     }
 
     public class InputAction
@@ -62,6 +67,11 @@ namespace UnityEngine.InputSystem
         public void Enable()
         {
             if (!Keyboard.enabled.Contains(this)) Keyboard.enabled.Add(this);
+        }
+
+        public void Disable()
+        {
+            Keyboard.enabled.Remove(this);
         }
 
         // A button is performed on press; a vector when it changes to non-zero, and canceled back at zero.

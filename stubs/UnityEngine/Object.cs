@@ -76,6 +76,7 @@ namespace UnityEngine
             bool was = activeInHierarchy;
             activeSelf = value;
             if (!was && activeInHierarchy) Host.Activate(this);
+            if (was && !activeInHierarchy) Host.Deactivate(this);
         }
 
         public T AddComponent<T>() where T : Component { return (T)Host.Add(this, typeof(T)); }
@@ -137,7 +138,7 @@ namespace UnityEngine
             {
                 if (m_Enabled == value) return;
                 m_Enabled = value;
-                if (value && this is MonoBehaviour mb && mb.awoken && gameObject.activeInHierarchy) Host.Send(mb, "OnEnable");
+                if (this is MonoBehaviour mb && mb.awoken && gameObject.activeInHierarchy) Host.Send(mb, value ? "OnEnable" : "OnDisable");
             }
         }
     }
