@@ -49,6 +49,7 @@ public class TreasureChest : MonoBehaviour
         {
             moveTime -= Time.deltaTime;
             SetFlashAmount(1 - t);
+            t += Time.deltaTime / 0.2f;
 
             yield return new WaitForFixedUpdate();
         }

@@ -251,7 +251,7 @@ public class JobTests
         Keys("j", 1);
         Keys("-", 2);
         Assert.Equal(4f, Get<float>(chest, "health"));
-        Assert.Equal(Color.red, chest.GetComponent<SpriteRenderer>().color);
+        Assert.InRange(chest.GetComponent<SpriteRenderer>().color.g, 0.01f, 0.99f); // the red flash fades
         Keys("-", 20);
         Assert.Equal(Color.white, chest.GetComponent<SpriteRenderer>().color);
         for (int i = 0; i < 4; i++)
