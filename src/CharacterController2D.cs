@@ -87,10 +87,10 @@ public class CharacterController2D : MonoBehaviour
                 if (colliders[i].gameObject != gameObject)
                 {
                     grounded = true;
-                    // wasGrounded is read before the loops, so on the landing step this runs once
-                    // for each overlapping collider.
+                    // wasGrounded is set on the first overlapping collider, so a landing fires once.
                     if (!wasGrounded)
                     {
+                        wasGrounded = true;
                         OnLandEvent.Invoke();
                         AudioManager.Instance.PlayClip(AudioManager.Instance.landClip);
                     }
