@@ -121,6 +121,7 @@ public class WorldGenerator : MonoBehaviour
                     Destroy (allChunks [i].gameObject);
                 }
             }
+            allChunks.Clear ();
         }
         if(allChunks == null || allChunks.Count <= 0) {
             allChunks = new List<WorldChunk> ();
