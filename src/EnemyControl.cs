@@ -91,7 +91,8 @@ public class EnemyControl : BaseControl
 
         // If we do see the player we follow them.
         if (state == EnemyState.Follow) {
-            moveSpeed = chaseMoveSpeed;
+            // an attack coroutine keeps its own speed.
+            if (!inCoroutine) { moveSpeed = chaseMoveSpeed; }
 
             if (distToHero <= attackDistance) {
                 timeWithinRangeOfPlayer += Time.fixedDeltaTime;
