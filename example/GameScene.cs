@@ -286,7 +286,7 @@ public static class GameScene
         return go;
     }
 
-    private static T Art<T>(string name) where T : UnityEngine.Object, new()
+    public static T Art<T>(string name) where T : UnityEngine.Object, new()
     {
         return new T { name = name };
     }

@@ -91,10 +91,10 @@ public static class Program
         Application.isPlaying = false;
         GameObject library = GameScene.Make("TileLibrary", null);
         TileLibrary tiles = library.AddComponent<TileLibrary>();
-        tiles.wallSprite = new Sprite { name = "wall" };
-        tiles.sandSprite = new Sprite { name = "sand" };
-        tiles.stoneSprite = new Sprite { name = "stone" };
-        tiles.stoneDamagedSprite = new Sprite { name = "stone damaged" };
+        tiles.wallSprite = GameScene.Art<Sprite>("wall");
+        tiles.sandSprite = GameScene.Art<Sprite>("sand");
+        tiles.stoneSprite = GameScene.Art<Sprite>("stone");
+        tiles.stoneDamagedSprite = GameScene.Art<Sprite>("stone damaged");
         GameObject chunk = GameScene.Make("Chunk", null);
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
