@@ -18,8 +18,8 @@ public class BaseControl : MonoBehaviour
     protected Color startingColor;
  
     public float HealthPercentage {
-      // The casts avoid integer division, so 2 of 3 gives about 0.67 instead of 0.
-      get { return ((float)health) / ((float)maxHealth); }
+      // The cast avoids integer division, so 2 of 3 gives about 0.67 instead of 0.
+      get { return (float)health / maxHealth; }
     }
     public int Health {
       get { return health; }
@@ -54,7 +54,7 @@ public class BaseControl : MonoBehaviour
       gettingHit = true;
      
       // Knockback direction points from the hitter toward this character.
-      Vector2 toHitVec = ((transform.position - hitter.transform.position)).normalized;
+      Vector2 toHitVec = (transform.position - hitter.transform.position).normalized;
       float moveTime = 0.2f;
       float moveSpeed = 35f;
       float curFlash = 0;
@@ -69,8 +69,7 @@ public class BaseControl : MonoBehaviour
        
       while(moveTime > 0f) {
         moveTime -= Time.deltaTime;
-        var tovec3 = (Vector3) toHitVec;
-        controller.Move(tovec3.x * moveSpeed * Time.fixedDeltaTime, tovec3.y * moveSpeed * Time.fixedDeltaTime, 0f);
+        controller.Move(toHitVec.x * moveSpeed * Time.fixedDeltaTime, toHitVec.y * moveSpeed * Time.fixedDeltaTime, 0f);
         // Speed drops by 50 per second, so from 35 it only falls to about 25 in the 0.2s window.
         moveSpeed = Mathf.Max(moveSpeed - Time.fixedDeltaTime * 50, 0f);
         // The flash fades from full red to none. With the 0.1s projectile time, curFlash starts
