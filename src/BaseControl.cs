@@ -56,22 +56,22 @@ public class BaseControl : MonoBehaviour
       // Knockback direction points from the hitter toward this character.
       Vector2 toHitVec = (transform.position - hitter.transform.position).normalized;
       float moveTime = 0.2f;
-      float moveSpeed = 35f;
+      float knockbackSpeed = 35f;
       float curFlash = 0;
       Projectile proj = hitter.GetComponent<Projectile>();
       if (proj != null) {
         // A projectile hit gives no push and half the flash time (0.1s). The projectile is also
         // told it hit.
         moveTime = moveTime * 0.5f;
-        moveSpeed = 0;
+        knockbackSpeed = 0;
         proj.HitSomething();
       }
        
       while(moveTime > 0f) {
         moveTime -= Time.deltaTime;
-        controller.Move(toHitVec.x * moveSpeed * Time.fixedDeltaTime, toHitVec.y * moveSpeed * Time.fixedDeltaTime, 0f);
+        controller.Move(toHitVec.x * knockbackSpeed * Time.fixedDeltaTime, toHitVec.y * knockbackSpeed * Time.fixedDeltaTime, 0f);
         // Speed drops by 50 per second, so from 35 it only falls to about 25 in the 0.2s window.
-        moveSpeed = Mathf.Max(moveSpeed - Time.fixedDeltaTime * 50, 0f);
+        knockbackSpeed = Mathf.Max(knockbackSpeed - Time.fixedDeltaTime * 50, 0f);
         // The flash fades from full red to none. With the 0.1s projectile time, curFlash starts
         // near 0.5, so the flash starts at about half strength.
         curFlash = (0.2f - moveTime) / 0.2f;
