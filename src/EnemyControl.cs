@@ -287,10 +287,10 @@ public class EnemyControl : BaseControl
         SetFlashAmount(0f, Color.cyan);
 
         // fire the projectile
-        Projectile projectiler =  Instantiate(PrefabLibrary.Instance.enemyProjectilePrefab, transform.position, Quaternion.identity, GameManager.Instance.EntityContainer.transform).GetComponent<Projectile>();
+        Projectile projectile = Instantiate(PrefabLibrary.Instance.enemyProjectilePrefab, transform.position, Quaternion.identity, GameManager.Instance.EntityContainer.transform).GetComponent<Projectile>();
         Vector3 projectileVelocity = (GameManager.Instance.player.transform.position - transform.position).normalized;
         projectileVelocity = Quaternion.Euler(0, 0, UnityEngine.Random.Range(-10f, 10f)) * projectileVelocity;
-        projectiler.SetVelocity(projectileVelocity * UnityEngine.Random.Range(2f, 4f));
+        projectile.SetVelocity(projectileVelocity * UnityEngine.Random.Range(2f, 4f));
 
         // turn off attack
         state = EnemyState.Wander;
