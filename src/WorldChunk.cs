@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -16,7 +15,7 @@ public class WorldChunk : MonoBehaviour
     {
     }
 
-    //Flip callhorizontally flips the whole chunk. We use this feature to make the game feel less repetetive
+    //FlipHorizontally flips the whole chunk. We use this feature to make the game feel less repetitive
     public void FlipHorizontally() {
 
         //Update X scale and offset to flip horizontally
